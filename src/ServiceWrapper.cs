@@ -11,12 +11,11 @@ namespace KactusDiscovery
     /// </summary>
     public class ServiceWrapper<T>
     {
-        private readonly ChannelFactory<T> factory;
         private readonly T channel;
 
         public ServiceWrapper(string protocol, string location)
         {
-            factory = new ChannelFactory<T>(CreateBinding(protocol), new EndpointAddress(location));
+            ChannelFactory<T> factory = new ChannelFactory<T>(CreateBinding(protocol), new EndpointAddress(location));
             channel = factory.CreateChannel();
         }
 
