@@ -45,16 +45,16 @@ namespace AppServer
 
         private static string Text(object value)
         {
-            object[] values = value as object[];
+            if (value == null || value is string)
+            {
+                return value == null ? "null" : "\"" + value + "\"";
+            }
             byte[] bytes = value as byte[];
             if (bytes != null)
             {
                 return bytes.Length + " bytes";
             }
-            if (value == null || value is string)
-            {
-                return value == null ? "null" : "\"" + value + "\"";
-            }
+            object[] values = value as object[];
             return values == null ? Convert.ToString(value) : "[" + string.Join(", ", values.Select(Text)) + "]";
         }
 
