@@ -85,12 +85,10 @@ namespace KSlMaconBD
                     ErrorCount = ErrorC;
                     return ((Result == null) ? DBNull.Value : Result);
                 }
-                catch (System.TimeoutException)
+                catch (System.TimeoutException e)
                 {
-                    InicializaServer();
-                    Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorC, ref OwnerData);
-                    ErrorCount = ErrorC;
-                    return ((Result == null) ? DBNull.Value : Result);
+                    // The server may already have applied the delta, so it is not sent again.
+                    throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + Message);
                 }
                 catch(System.Exception e)
                 {
@@ -565,8 +563,8 @@ namespace KSlMaconBD
             }
                
             /// <summary>
-            /// pDataIN must be an object[]. Communication failures and timeouts both trigger one
-            /// reconnect, a new login and a single retry.
+            /// pDataIN must be an object[]. A communication failure triggers one reconnect, a new
+            /// login and a single retry. A timeout is reported with the inactivity message.
             /// </summary>
             public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
             {
@@ -594,15 +592,10 @@ namespace KSlMaconBD
                     pDataOUT = new_pDataOUT;
                     return retorno;
                 }
-                catch(System.TimeoutException)
+                catch(System.TimeoutException e)
                 {
-                    
-                    InicializaServer();
-                    object[] new_pDataIN = (object[])pDataIN; 
-                    object[] new_pDataOUT;
-                    int retorno = com.EjecutarSQL(new_pDataIN, out new_pDataOUT, out  pStError);
-                    pDataOUT = new_pDataOUT;
-                    return retorno;
+                    // The server may already have run the statement, so it is not sent again.
+                    throw new System.Runtime.InteropServices.COMException(e.GetType().FullName + "  " + Message);
                 }
                 catch(System.Exception e)
                 {
@@ -637,6 +630,11 @@ namespace KSlMaconBD
                 
                 ServiceWrapper<IKSlMaconWCF> wrapper = new ServiceWrapper<IKSlMaconWCF>(valueA, valueB);
 
+                // The channel being replaced is aborted, not closed, as it may be faulted.
+                if (com != null)
+                {
+                    ((IClientChannel)com).Abort();
+                }
                 com = wrapper.Channel;
             }
             private void OnChannelFaulted(object sender, EventArgs e)

@@ -15,6 +15,8 @@ namespace KSlMaconBD.Tests
     // COM host does: Set_Appserver, ProgramLogin, then the call.
     public class KSlMaconTests : IDisposable
     {
+        private const string InactivityMessage = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+
         private readonly string address;
         private ServiceHost host;
         private readonly KSlMacon macon = new KSlMacon();
@@ -178,26 +180,33 @@ namespace KSlMaconBD.Tests
         {
             Login();
             RestartServer();
-            object dataOut, ownerData = "", parameters = DBNull.Value;
-            string error;
+            object ownerData = "", parameters = DBNull.Value;
             int recs;
-            Assert.Equal(0, macon.EjecutarSQL(new object[] { "select 1" }, out dataOut, out error));
-
-            RestartServer();
             Assert.Null(macon.AS_GetRecords("dspA", -1, out recs, 0, "", ref parameters, ref ownerData));
         }
 
         [Fact]
         public void LostConnection_OtherCallsReportIt()
         {
-            Login();
-            RestartServer();
-            object dataOut;
-            COMException e = Assert.Throws<COMException>(() => macon.Generic(new object[0], out dataOut));
-            Assert.EndsWith("El tiempo de inactividad ha sido superado, por favor ingrese nuevamente", e.Message);
+            // The host logs in, the server restarts, the call fails, and the host connects again.
+            Func<Action, string> failureAfterRestart = call =>
+            {
+                Login();
+                RestartServer();
+                string message = Assert.Throws<COMException>(() => call()).Message;
+                macon.Set_Appserver("net.tcp", address);
+                return message;
+            };
+            object dataOut, parameters = "", ownerData = "";
+            string error;
+            int errors;
+            Assert.EndsWith(InactivityMessage, failureAfterRestart(() => macon.Generic(new object[0], out dataOut)));
 
-            object parameters = "", ownerData = "";
-            Assert.Throws<COMException>(() => macon.AS_Execute("dspA", "x", ref parameters, ref ownerData));
+            // Mono reports the lost server as a time-out, after which the server may already have
+            // applied an update or run a statement, so neither is sent again.
+            Assert.Equal("System.TimeoutException" + InactivityMessage, failureAfterRestart(() => macon.AS_ApplyUpdates("dspA", new byte[1], -1, out errors, ref ownerData)));
+            Assert.Equal("System.TimeoutException  " + InactivityMessage, failureAfterRestart(() => macon.EjecutarSQL(new object[] { "update t set a = 1" }, out dataOut, out error)));
+            Assert.Equal("System.TimeoutException" + InactivityMessage, failureAfterRestart(() => macon.AS_Execute("dspA", "x", ref parameters, ref ownerData)));
         }
 
         [Fact]
