@@ -12,7 +12,7 @@ namespace KSlMaconBD
     [ComVisible(true)]
     public interface IKSlMacon
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string protocol, string location);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
@@ -43,7 +43,7 @@ namespace KSlMaconBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_protocol, g_location);
 
             // The contract requires a session, so a new channel starts with no login state.
             // Logging in again is needed before the retried call.
@@ -607,8 +607,8 @@ namespace KSlMaconBD
         
         
         #region "*** Manejo del canal ***"
-    		string g_valueA;
-    		string g_valueB;    
+    		string g_protocol;
+    		string g_location;    
             //
             // Estos miembros permiten modificar el canal (protocolo, ubicación, etc.) ya utilizado por esta clase.  
             // 
@@ -623,12 +623,12 @@ namespace KSlMaconBD
              /// Keeps both values so that InicializaServer can build an identical channel after a
              /// failure. Every later call uses the channel created here.
              /// </summary>
-             public void Set_Appserver (string valueA, string valueB)
+             public void Set_Appserver (string protocol, string location)
             {
-                g_valueA = valueA;
-                g_valueB = valueB;
+                g_protocol = protocol;
+                g_location = location;
                 
-                ServiceWrapper<IKSlMaconWCF> wrapper = new ServiceWrapper<IKSlMaconWCF>(valueA, valueB);
+                ServiceWrapper<IKSlMaconWCF> wrapper = new ServiceWrapper<IKSlMaconWCF>(protocol, location);
 
                 // The channel being replaced is aborted, not closed, as it may be faulted.
                 if (com != null)
