@@ -59,12 +59,10 @@ namespace KSlMaconBD
 
             public object AS_ApplyUpdates (String ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
             {
-                int ErrorC;
                 object Result = null;
                 try
                 {
-                    Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorC, ref OwnerData);
-                    ErrorCount = ErrorC;
+                    Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                     
                     // COM callers get DBNull.Value instead of a null reference when the service
                     // returns nothing.
@@ -81,8 +79,7 @@ namespace KSlMaconBD
                     // Only one retry is made. The retried call runs inside the catch block, so if
                     // it fails too, its exception goes straight to the COM caller unwrapped.
                     InicializaServer();
-                    Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorC, ref OwnerData);
-                    ErrorCount = ErrorC;
+                    Result = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                     return ((Result == null) ? DBNull.Value : Result);
                 }
                 catch (System.TimeoutException e)
@@ -419,8 +416,7 @@ namespace KSlMaconBD
             {
                 try
                 {
-                    DateTime retorno = DateTime.MinValue;
-                    retorno = com.BuscarFechaServidor();
+                    DateTime retorno = com.BuscarFechaServidor();
                     return retorno;
                 }
                 catch(System.ServiceModel.FaultException e)
